@@ -10,7 +10,7 @@ namespace JaldeRo
 {
     public class ClassJSON
     {
-        private string url = "https://api.bar-stock.example";
+        private string url = Environment.GetEnvironmentVariable("JALDERO_API_URL") ?? "https://api.bar-stock.example";
 
         public string method;
         public string token;
