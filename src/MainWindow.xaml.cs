@@ -319,11 +319,10 @@ namespace JaldeRo {
         }
 
         private void Nazad_Click(object sender, RoutedEventArgs e) {
-            // Pops the most recent tab. Remove takes out the first element equal to that tab,
-            // which can be an earlier duplicate.
+            // Pops the most recent tab.
             if (PrevTab.Count > 0) {
                 this.tabControl.SelectedItem = PrevTab.Last();
-                PrevTab.Remove(PrevTab.Last());
+                PrevTab.RemoveAt(PrevTab.Count - 1);
             }
         }
 
@@ -444,13 +443,13 @@ namespace JaldeRo {
             jsonNovy.input["full_pack"] = NovyRozlievany_textPocetFlias.Text;
             jsonNovy.input["type"] = EAN_Type["rozlievane"];
             jsonNovy.input["brand"] = NovyRozlievany_textVyrobca.Text;
-            // "volume" is taken from the open-bottle weight box and "weight" from the volume box.
-            // The server receives these exactly as given here.
-            jsonNovy.input["volume"] = NovyRozlievany_textOtvorenaFlasa.Text;
+            // "volume" is taken from the volume box and "weight" from the open-bottle weight box,
+            // as Rozlievany_Click sends it. The server receives these exactly as given here.
+            jsonNovy.input["volume"] = NovyRozlievany_textObjem.Text;
             jsonNovy.input["weight_full"] = NovyRozlievany_textPlnaFlasa.Text;
             jsonNovy.input["weight_empty"] = NovyRozlievany_textPrazdnaFlasa.Text;
             jsonNovy.input["weight_tolerance"] = NovyRozlievany_textTolerancia.Text;
-            jsonNovy.input["weight"] = NovyRozlievany_textObjem.Text;
+            jsonNovy.input["weight"] = NovyRozlievany_textOtvorenaFlasa.Text;
             jsonNovy.Send();
 
             ShowError(jsonNovy.Chyba());
@@ -505,7 +504,7 @@ namespace JaldeRo {
                     // Zoznam_Loaded.
                     Rozlievany_textVaha.Text = ((string)p.Vaha.Content).Split(' ')[0];
                     Rozlievany_textPocet.Text = ((string)p.Kusy.Content).Split(' ')[0];
-                    Rozlievany_textAlkohol.Text = p.AlkoholPercent;
+                    Rozlievany_textAlkohol.Text = p.AlkoholPercent.Split(' ')[0];
 
                     PrepniStranku(Rozlievany, Rozlievany_textPocet.TextContent);
                 } else {
