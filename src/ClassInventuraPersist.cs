@@ -68,7 +68,7 @@ namespace JaldeRo
                 }
             }
             catch { }
-            return new ClassInventuraPersist();
+            return null;
         }
 
         public void Save()
@@ -80,9 +80,17 @@ namespace JaldeRo
         {
             if (System.IO.File.Exists(AppData))
             {
-                // Only the list is taken over from the loaded object; a missing or unreadable file
-                // yields an empty list through XMLImport.
-                zoznam = ((ClassInventuraPersist)XMLImport(AppData)).zoznam;
+                // Only the list is taken over from the loaded object; an unreadable file is moved
+                // aside with the postfix _chyba, so the next Save doesn't write over it.
+                ClassInventuraPersist nacitana = (ClassInventuraPersist)XMLImport(AppData);
+                if (nacitana == null)
+                {
+                    System.IO.File.Move(AppData, System.IO.Path.GetDirectoryName(AppData) + "\\Inventura" + DateTime.Now.ToString("_yyyyMMdd_HHmmss") + "_chyba.xml");
+                }
+                else
+                {
+                    zoznam = nacitana.zoznam;
+                }
             }
         }
 
@@ -91,9 +99,7 @@ namespace JaldeRo
             // uloz zostavu do suboru s postfixom datum+cas a vyprazdni interny zoznam
             if (System.IO.File.Exists(AppData))
             {
-                // The minute-level timestamp means two Finish calls within the same minute target
-                // the same archive name, and File.Move throws if that file already exists.
-                System.IO.File.Move(AppData, System.IO.Path.GetDirectoryName(AppData) + "\\Inventura" + DateTime.Now.ToString("_yyyyMMdd_HHmm") + ".xml");
+                System.IO.File.Move(AppData, System.IO.Path.GetDirectoryName(AppData) + "\\Inventura" + DateTime.Now.ToString("_yyyyMMdd_HHmmss") + ".xml");
             }
             zoznam.Clear();
         }

@@ -42,6 +42,7 @@ namespace JaldeRo
             method = string.Empty;
             input = new Dictionary<string, string>();
             output = new Dictionary<string, string>();
+            outputList = new List<Dictionary<string, string>>();
         }
 
         public string SplitChar(ref string line,char znak)
@@ -75,6 +76,7 @@ namespace JaldeRo
         public Dictionary<string, string> Deserialize(string line)
         {
             output = new Dictionary<string, string>();
+            outputList = new List<Dictionary<string, string>>();
 
             try
             {
@@ -89,9 +91,9 @@ namespace JaldeRo
                 int d = line.IndexOf(':');
                 if (d > 0)
                 {
-                    // A colon followed directly by a quote means the text starts with an ordinary
-                    // "key":"value" pair, so no method prefix is stripped.
-                    if (line[d + 1] != '\"')
+                    // Only a first value that is an object or an array makes its key the method;
+                    // any other value is an ordinary "key":value pair, so no prefix is stripped.
+                    if (line.Substring(d + 1).TrimStart().IndexOfAny(new[] { '{', '[' }) == 0)
                     {
                         method = line.Substring(0, d).Trim(new[] { '\"' });
 
@@ -107,14 +109,12 @@ namespace JaldeRo
                     // {...} objects, so nested braces inside an item would be cut short.
                     foreach (string list in (from Match m in Regex.Matches(line.Substring(d + 1, s - d - 1), @"\{.*?\}").Cast<Match>() select m.Value).ToArray())
                     {
-                        // outputList is never cleared here or in Clear, so rows from earlier calls
-                        // accumulate.
                         outputList.Add(DeserializeBlok(list.Trim()));
                     }
                     
                     // Skips the closing bracket and the comma after it; a response ending right at
-                    // ']' makes this throw, and the catch keeps what was parsed so far.
-                    line = line.Substring(s + 2, line.Length - s - 2);
+                    // ']' leaves no top-level pairs.
+                    line = line.Substring(Math.Min(s + 2, line.Length));
                 }
 
                 // The remaining top-level pairs replace output, which DeserializeBlok also resets

@@ -62,11 +62,12 @@ namespace JaldeRo
                     serialPort.Open();
 
                     // The first line read must contain "Weight" to accept the port; anything else
-                    // leaves the port open and tries the next one, replacing serialPort.
+                    // closes the port and tries the next one.
                     if (serialPort.ReadLine().Contains(WEIGHT))
                     {
                         return;
                     }
+                    Close();
                 }
                 catch
                 {
@@ -88,7 +89,7 @@ namespace JaldeRo
                 }
 
                 string[] w = serialPort.ReadLine().Split(':');
-                if (w.Length<2 || !w[0].Contains(WEIGHT))
+                if (w.Length<2 || !w[0].EndsWith(WEIGHT))
                 {
                     return "";
                 }

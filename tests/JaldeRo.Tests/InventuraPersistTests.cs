@@ -77,11 +77,23 @@ namespace JaldeRo.Tests
 
             Assert.Empty(inventura.zoznam);
             string archive = Assert.Single(Files());
-            Assert.Matches(new Regex(@"Inventura_\d{8}_\d{4}\.xml$"), archive);
+            Assert.Matches(new Regex(@"Inventura_\d{8}_\d{6}\.xml$"), archive);
 
             ClassInventuraPersist loaded = new ClassInventuraPersist();
             loaded.Load();
             Assert.Empty(loaded.zoznam);
+        }
+
+        [Fact]
+        public void UnreadableFileIsNotWrittenOver()
+        {
+            new ClassInventuraPersist().Add(false, "8585000000028", "Pivo", 0, 24, 4.5f);
+            File.WriteAllText(Assert.Single(Files()), "<ClassInventuraPersist><zoznam>");
+
+            ClassInventuraPersist inventura = new ClassInventuraPersist();
+            inventura.Load();
+            inventura.Add(false, "8585000000035", "Kofola", 0, 6, 0f);
+            Assert.Contains(Files(), f => File.ReadAllText(f) == "<ClassInventuraPersist><zoznam>");
         }
 
         [Fact]

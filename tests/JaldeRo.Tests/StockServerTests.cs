@@ -133,6 +133,20 @@ namespace JaldeRo.Tests
         }
 
         [Fact]
+        public void ResponseReplacesEarlierRowsAndKeepsMethodBeforeAPlainValue()
+        {
+            ClassJSON json = new ClassJSON();
+            json.method = "/api/product/get-missing-products";
+            json.Deserialize("{\"total\":1,\"status\":\"success\"}");
+            Assert.Equal("/api/product/get-missing-products", json.method);
+            Assert.Equal("1", json.SafeOutput("total"));
+
+            json.Deserialize("{\"products\":[{\"ean\":\"1\",\"name\":\"A\"}],\"total\":\"1\"}");
+            json.Deserialize("{\"products\":[{\"ean\":\"2\",\"name\":\"B\"}],\"total\":\"1\"}");
+            Assert.Equal("2", Assert.Single(json.outputList)["ean"]);
+        }
+
+        [Fact]
         public void CallWithoutTokenIsRefused()
         {
             ClassJSON jsonEAN = Lookup(null, "8588000000039");
