@@ -84,10 +84,10 @@ namespace JaldeRo
                 //       -> method:[{vrch:1,NPK:2},{vrch:3,NPK:4}]
                 //       -> {ok:1}
 
-                //= 'odstran zatvorky {} na zaciatku a konci linie'
+                // odstran zatvorky {} na zaciatku a konci linie
                 line = line.Trim(new[] { '{', '}', ' ' });
 
-                //= 'vyjmi method'
+                // vyjmi method
                 int d = line.IndexOf(':');
                 if (d > 0)
                 {
@@ -107,7 +107,7 @@ namespace JaldeRo
                     int s = line.IndexOf(']');
                     // Only the first bracketed array is read; the lazy pattern splits it into flat
                     // {...} objects, so nested braces inside an item would be cut short.
-                    foreach (string list in (from Match m in Regex.Matches(line.Substring(d + 1, s - d - 1), @"\{.*?\}").Cast<Match>() select m.Value).ToArray())
+                    foreach (string list in from Match m in Regex.Matches(line.Substring(d + 1, s - d - 1), @"\{.*?\}") select m.Value)
                     {
                         outputList.Add(DeserializeBlok(list.Trim()));
                     }
@@ -211,14 +211,14 @@ namespace JaldeRo
             return status;
         }
 
-        // 'nevyhodi vynimku, ak neexistuje polozka
+        // nevyhodi vynimku, ak neexistuje polozka
         public string SafeOutput(string key)
         {
             if (output.ContainsKey(key))
             {
                 return output[key];
             }
-            return string.Empty; ;
+            return string.Empty;
         }
 
         public string Chyba()
