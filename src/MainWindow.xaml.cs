@@ -61,9 +61,7 @@ namespace JaldeRo {
 
         private string GetRunningVersion() {
             try {
-                System.Version version =
-                    System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-                return version.ToString();
+                return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             } catch (Exception) { }
             return "";
         }
@@ -249,8 +247,6 @@ namespace JaldeRo {
                     case "rozlievane": {
                         Rozlievany_textEAN.Text = EAN_textEAN.Text;
                         Rozlievany_textNazovProduktu.Text = jsonEAN.SafeOutput("name");
-                        var brand = jsonEAN.SafeOutput("brand");
-                        var packType = jsonEAN.SafeOutput("packaging_type");
                         Rozlievany_textVaha.Text = jsonEAN.SafeOutput("open_weight");
                         Rozlievany_textPocet.Text = jsonEAN.SafeOutput("quantity_on_stock");
                         Rozlievany_textAlkohol.Text = jsonEAN.SafeOutput("alcohol_content");
@@ -260,8 +256,6 @@ namespace JaldeRo {
                     case "kusove": {
                         Kusovy_textEAN.Text = EAN_textEAN.Text;
                         Kusovy_textNazovProduktu.Text = jsonEAN.SafeOutput("name");
-                        var brand = jsonEAN.SafeOutput("brand");
-                        var packType = jsonEAN.SafeOutput("packaging_type");
                         Kusovy_textVaha.Text = jsonEAN.SafeOutput("open_weight");
                         Kusovy_textPocet.Text = jsonEAN.SafeOutput("quantity_on_stock");
                         Kusovy_textAlkohol.Text = jsonEAN.SafeOutput("alcohol_content");
@@ -512,7 +506,7 @@ namespace JaldeRo {
                     Kusovy_textNazovProduktu.Text = (string)p.Nazov.Content;
                     Kusovy_textVaha.Text = ((string)p.Vaha.Content).Split(' ')[0];
                     Kusovy_textPocet.Text = ((string)p.Kusy.Content).Split(' ')[0];
-                    Kusovy_textAlkohol.Text = ((string)p.AlkoholPercenta.Content).Split(' ')[0];
+                    Kusovy_textAlkohol.Text = p.AlkoholPercent.Split(' ')[0];
 
                     PrepniStranku(Kusovy, Kusovy_textPocet.TextContent);
                 }
@@ -527,7 +521,7 @@ namespace JaldeRo {
             if (jsonLogin == null)
                 return;
             jsonZoznamChybajuce.method = "/api/product/get-missing-products";
-            jsonZoznamChybajuce.token = jsonLogin?.SafeOutput("token");
+            jsonZoznamChybajuce.token = jsonLogin.SafeOutput("token");
             jsonZoznamChybajuce.Send();
 
             ShowError(jsonZoznamChybajuce.Chyba());
