@@ -14,8 +14,8 @@ namespace JaldeRo
         public string ButtonContent
         {
             // Content must stay the Button from the XAML, or both casts throw.
-            get { return (string)((Button)(Content)).Content; }
-            set { ((Button)(Content)).Content = value;  }
+            get { return (string)((Button)Content).Content; }
+            set { ((Button)Content).Content = value;  }
         }
     }
 }

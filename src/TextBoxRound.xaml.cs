@@ -51,7 +51,7 @@ namespace JaldeRo
         {
             TextBlock tb = new TextBlock() { Text = s, FontSize = this.TextContent.FontSize };
             tb.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-            return new Size(tb.DesiredSize.Width, tb.DesiredSize.Height);
+            return tb.DesiredSize;
         }
 
         private void ButtonTextChanged(object sender, TextChangedEventArgs e)
