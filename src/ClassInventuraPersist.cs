@@ -55,14 +55,13 @@ namespace JaldeRo
             return "";
         }
 
-        public object XMLImport(string xmlString)
+        public object XMLImport(string xmlFile)
         {
             XmlSerializer ser = new XmlSerializer(GetType());
             try
             {
-                // The argument is a file path, not XML text; the file is read whole before
-                // deserializing.
-                using (MemoryStream memStm = new MemoryStream(System.IO.File.ReadAllBytes(xmlString)))
+                // The file is read whole before deserializing.
+                using (MemoryStream memStm = new MemoryStream(System.IO.File.ReadAllBytes(xmlFile)))
                 {
                     return ser.Deserialize(memStm);
                 }
