@@ -14,12 +14,12 @@ namespace JaldeRo
         {
             // Register our event handler
             EventManager.RegisterClassHandler(typeof(UIElement), UIElement.PreviewKeyDownEvent,
-                                              new KeyEventHandler(Grid_PreviewKeyDown));
+                                              new KeyEventHandler(UIElement_PreviewKeyDown));
             base.OnStartup(e);
         }
 
         // used for use of Enter key instead of Tab
-        private void Grid_PreviewKeyDown(object sender, KeyEventArgs e)
+        private void UIElement_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             UIElement uie = e.OriginalSource as UIElement;
 
